@@ -1,0 +1,12 @@
+using System.Windows;
+
+namespace JalmeNo.Views
+{
+    public partial class AboutView : Window
+    {
+        public AboutView()
+        {
+            this.InitializeComponent();
+        }
+    }
+}
