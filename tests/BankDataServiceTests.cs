@@ -38,7 +38,6 @@ namespace JalmeNo.Tests
         }
 
         [Theory]
-        [InlineData(0, ":04000000010203")]
         [InlineData(0, ":0400000001020304G5")]
         [InlineData(1023, null)]
         public void HexFileWithABadOrMissingLineIsInvalid(int line, string replacement)

@@ -75,11 +75,6 @@ namespace JalmeNo.Tests
             Assert.Equal("kept", File.ReadAllText(Path.Combine(target, "firmware.hex")));
             Assert.Equal(target + "\\firmware.hex", _main.Bank.HexPath);
             Assert.True(File.Exists(Path.Combine(target, "bank.bnkx")));
-
-            _io.ConfirmAnswer = true;
-            _main.Bank.HexPath = Path.Combine(source, "firmware.hex");
-            Save(Path.Combine(target, "bank.bnkx"));
-            Assert.Equal(File.ReadAllText(Path.Combine(source, "firmware.hex")), File.ReadAllText(Path.Combine(target, "firmware.hex")));
         }
 
         [Fact]

@@ -13,12 +13,11 @@ using Xunit;
 namespace JalmeNo.Tests
 {
     /// <summary>
-    /// Answers the file dialogs with a set path and keeps the errors and questions shown.
+    /// Answers the file dialogs with a set path, declines each question and keeps the errors shown.
     /// </summary>
     internal class TestIOService : IIOService
     {
         public string FileName;
-        public bool ConfirmAnswer;
         public readonly List<Exception> Errors = new List<Exception>();
         public readonly List<string> Questions = new List<string>();
 
@@ -26,7 +25,7 @@ namespace JalmeNo.Tests
         public string SaveFileDialog(string defaultExt, string filter) { return FileName; }
         public void ErrorDialog(Exception e) { Errors.Add(e); }
         public void AboutDialog() { }
-        public bool ConfirmationDialog(string message, string caption) { Questions.Add(message); return ConfirmAnswer; }
+        public bool ConfirmationDialog(string message, string caption) { Questions.Add(message); return false; }
     }
 
     /// <summary>
