@@ -7,6 +7,7 @@ using System.Threading;
 using System.Threading.Tasks;
 using System.Windows.Input;
 using GalaSoft.MvvmLight.Messaging;
+using JalmeNo.Messages;
 using JalmeNo.Services;
 using JalmeNo.ViewModels;
 using Xunit;
@@ -106,7 +107,7 @@ namespace JalmeNo.Tests
             main.Bank.Patch1.Name = "Far too long a patch name";
             write.SelectedPort = Port;
             bool wasBusy = false;
-            Messenger.Default.Register<JalmeNo.Messages.BusyMessage>(this, m => wasBusy |= m.Content);
+            Messenger.Default.Register<BusyMessage>(this, m => wasBusy |= m.Content);
 
             write.WriteCommand.Execute(null);
 
