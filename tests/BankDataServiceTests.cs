@@ -37,6 +37,24 @@ namespace JalmeNo.Tests
             Assert.Equal(eTap2HWCompatibility ? 99 : 200, data[4096 + 3 * 36 + 34]);
         }
 
+        [Fact]
+        public void NamesLongerThanTheirFieldsAreCutSoEachRecordStays36Bytes()
+        {
+            var bank = new Bank();
+            byte[] hexData = TestData.FillBank(bank, Path.Combine(TestData.NewFolder(), "firmware.hex"));
+            bank.Patch3.Name = "Seventeen letters";
+            bank.Patch3.Pot2Name = "Mixing";
+
+            byte[] data;
+            Exception error;
+            GetData(bank, out data, out error);
+
+            Assert.Null(error);
+            bank.Patch3.Name = "Seventeen letter";
+            bank.Patch3.Pot2Name = "Mixin";
+            Assert.Equal(TestData.Image(hexData, bank), data);
+        }
+
         [Theory]
         [InlineData(0, ":0400000001020304G5")]
         [InlineData(1023, null)]

@@ -29,21 +29,23 @@ namespace JalmeNo.Services
 
         public void GetData(Bank bank, Action<byte[], Exception> callback)
         {
+            byte[] data;
             try
             {
                 RaiseProgressChanged(0, "Loading hex data...");
 
-                var data = GetData(bank);
+                data = GetData(bank);
 
                 RaiseProgressChanged(100, "Hex data loaded!");
-                callback(data, null);
             }
             catch (Exception ex)
             {
                 RaiseProgressChanged(0, "Loading hex data... error!");
-                // Every failure, including a bad patch name, is reported as an invalid hex file.
+                // Every failure to build the image is reported as an invalid hex file.
                 callback(null, new FileLoadException("Hex file is invalid!", ex));
+                return;
             }
+            callback(data, null);
         }
 
         private byte[] GetData(Bank bank)
@@ -112,19 +114,19 @@ namespace JalmeNo.Services
 
         /// <summary>
         /// Layout: 1 zero byte, 16 name bytes, 1 compatibility flag, three 5-byte pot names, then
-        /// three pot values: 1 + 16 + 1 + 15 + 3 = 36. PadRight only pads, so a longer name widens
-        /// the record and shifts every later byte. Non-ASCII characters become '?'.
+        /// three pot values: 1 + 16 + 1 + 15 + 3 = 36. Each name is padded with spaces and cut to its
+        /// field, so the record stays 36 bytes. Non-ASCII characters become '?'.
         /// </summary>
         private byte[] GetPatchData(Patch patch, bool eTap2HWCompatible)
         {
             List<byte> patchData = new List<byte>(PATCH_DATA_LENGTH);
 
             patchData.Add(0x00);
-            patchData.AddRange(Encoding.ASCII.GetBytes(patch.Name.PadRight(POT_NAME_LENGTH)));
+            patchData.AddRange(Encoding.ASCII.GetBytes(patch.Name.PadRight(POT_NAME_LENGTH).Substring(0, POT_NAME_LENGTH)));
             patchData.Add(eTap2HWCompatible ? PATCH_COMPATIBLE_VALUE : PATCH_INCOMPATIBLE_VALUE);
-            patchData.AddRange(Encoding.ASCII.GetBytes(patch.Pot1Name.PadRight(PATCH_NAME_LENGTH)));
-            patchData.AddRange(Encoding.ASCII.GetBytes(patch.Pot2Name.PadRight(PATCH_NAME_LENGTH)));
-            patchData.AddRange(Encoding.ASCII.GetBytes(patch.Pot3Name.PadRight(PATCH_NAME_LENGTH)));
+            patchData.AddRange(Encoding.ASCII.GetBytes(patch.Pot1Name.PadRight(PATCH_NAME_LENGTH).Substring(0, PATCH_NAME_LENGTH)));
+            patchData.AddRange(Encoding.ASCII.GetBytes(patch.Pot2Name.PadRight(PATCH_NAME_LENGTH).Substring(0, PATCH_NAME_LENGTH)));
+            patchData.AddRange(Encoding.ASCII.GetBytes(patch.Pot3Name.PadRight(PATCH_NAME_LENGTH).Substring(0, PATCH_NAME_LENGTH)));
             patchData.Add(patch.Pot1Value);
             // On compatible hardware, Pot2CompValue is written in place of Pot2Value.
             patchData.Add(eTap2HWCompatible ? patch.Pot2CompValue : patch.Pot2Value);

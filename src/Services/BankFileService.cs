@@ -42,15 +42,15 @@ namespace JalmeNo.Services
                 // stored, which lets a bank and its hex file be moved together.
                 if (!string.IsNullOrEmpty(bank.HexPath))
                     bank.HexPath = Path.GetDirectoryName(path) + "\\" + Path.GetFileName(bank.HexPath);
-
-                // This call sits inside the try, so an exception thrown by the callback itself is
-                // caught and the callback runs again with an error.
-                callback(bank, null);
             }
             catch (Exception ex)
             {
                 callback(null, new FileLoadException("Cannot open the bank file.", ex));
+                return;
             }
+            // Called outside the try, so an exception thrown by the callback itself is not taken
+            // for a load failure.
+            callback(bank, null);
         }
 
         public void SaveBank(string path, Bank bank, Action<Exception> callback)
@@ -65,13 +65,13 @@ namespace JalmeNo.Services
                 XDocument xdoc = Serialize<Bank>(bank);
 
                 xdoc.Save(path);
-
-                callback(null);
             }
             catch (Exception ex)
             {
                 callback(new InvalidDataException("Cannot save the bank file!", ex));
+                return;
             }
+            callback(null);
         }
 
         private XmlSchemaSet Schemas
