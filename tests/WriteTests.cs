@@ -160,10 +160,22 @@ namespace JalmeNo.Tests
             service.SetPortName(Port);
             Task<byte[]> received = ReadDevice(64);
             var done = new ManualResetEventSlim();
+            var secondAsked = new ManualResetEventSlim();
             Exception first = null, second = null;
-
-            service.WriteAsync(new byte[64], e => { first = e; done.Set(); });
-            service.WriteAsync(new byte[32], e => second = e);
+            // The first write waits at its first report, on its own thread, until the second is asked.
+            service.WritingProgressChanged += (s, e) => secondAsked.Wait(TimeSpan.FromSeconds(30));
+            SynchronizationContext context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new ImmediateSynchronizationContext());
+            try
+            {
+                service.WriteAsync(new byte[64], e => { first = e; done.Set(); });
+                service.WriteAsync(new byte[32], e => second = e);
+            }
+            finally
+            {
+                SynchronizationContext.SetSynchronizationContext(context);
+                secondAsked.Set();
+            }
 
             Assert.Equal("Serial Port service is busy.", second.Message);
             Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
