@@ -57,18 +57,27 @@ namespace JalmeNo.Tests
             var done = new ManualResetEventSlim();
             PropertyChangedEventHandler handler = (s, e) => { if (e.PropertyName == "IsBusy" && !write.IsBusy) done.Set(); };
             write.PropertyChanged += handler;
+            WithImmediateContext(() => command.Execute(null));
+            Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
+            write.PropertyChanged -= handler;
+        }
+
+        /// <summary>
+        /// Runs the action with the ImmediateSynchronizationContext current, so the workers that it
+        /// starts report and complete at once on their own thread.
+        /// </summary>
+        private static void WithImmediateContext(Action action)
+        {
             SynchronizationContext context = SynchronizationContext.Current;
             SynchronizationContext.SetSynchronizationContext(new ImmediateSynchronizationContext());
             try
             {
-                command.Execute(null);
+                action();
             }
             finally
             {
                 SynchronizationContext.SetSynchronizationContext(context);
             }
-            Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
-            write.PropertyChanged -= handler;
         }
 
         /// <summary>
@@ -164,18 +173,12 @@ namespace JalmeNo.Tests
             Exception first = null, second = null;
             // The first write waits at its first report, on its own thread, until the second is asked.
             service.WritingProgressChanged += (s, e) => secondAsked.Wait(TimeSpan.FromSeconds(30));
-            SynchronizationContext context = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(new ImmediateSynchronizationContext());
-            try
+            WithImmediateContext(() =>
             {
                 service.WriteAsync(new byte[64], e => { first = e; done.Set(); });
                 service.WriteAsync(new byte[32], e => second = e);
-            }
-            finally
-            {
-                SynchronizationContext.SetSynchronizationContext(context);
-                secondAsked.Set();
-            }
+            });
+            secondAsked.Set();
 
             Assert.Equal("Serial Port service is busy.", second.Message);
             Assert.True(done.Wait(TimeSpan.FromSeconds(30)));
