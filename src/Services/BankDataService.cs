@@ -13,8 +13,8 @@ namespace JalmeNo.Services
     /// </summary>
     public class BankDataService : IBankDataService
     {
-        private const int POT_NAME_LENGTH = 16;
-        private const int PATCH_NAME_LENGTH = 5;
+        private const int PATCH_NAME_LENGTH = 16;
+        private const int POT_NAME_LENGTH = 5;
 
         private const byte PATCH_COMPATIBLE_VALUE = 1;
         private const byte PATCH_INCOMPATIBLE_VALUE = 0;
@@ -122,11 +122,11 @@ namespace JalmeNo.Services
             List<byte> patchData = new List<byte>(PATCH_DATA_LENGTH);
 
             patchData.Add(0x00);
-            patchData.AddRange(Encoding.ASCII.GetBytes(patch.Name.PadRight(POT_NAME_LENGTH).Substring(0, POT_NAME_LENGTH)));
+            patchData.AddRange(Encoding.ASCII.GetBytes(patch.Name.PadRight(PATCH_NAME_LENGTH).Substring(0, PATCH_NAME_LENGTH)));
             patchData.Add(eTap2HWCompatible ? PATCH_COMPATIBLE_VALUE : PATCH_INCOMPATIBLE_VALUE);
-            patchData.AddRange(Encoding.ASCII.GetBytes(patch.Pot1Name.PadRight(PATCH_NAME_LENGTH).Substring(0, PATCH_NAME_LENGTH)));
-            patchData.AddRange(Encoding.ASCII.GetBytes(patch.Pot2Name.PadRight(PATCH_NAME_LENGTH).Substring(0, PATCH_NAME_LENGTH)));
-            patchData.AddRange(Encoding.ASCII.GetBytes(patch.Pot3Name.PadRight(PATCH_NAME_LENGTH).Substring(0, PATCH_NAME_LENGTH)));
+            patchData.AddRange(Encoding.ASCII.GetBytes(patch.Pot1Name.PadRight(POT_NAME_LENGTH).Substring(0, POT_NAME_LENGTH)));
+            patchData.AddRange(Encoding.ASCII.GetBytes(patch.Pot2Name.PadRight(POT_NAME_LENGTH).Substring(0, POT_NAME_LENGTH)));
+            patchData.AddRange(Encoding.ASCII.GetBytes(patch.Pot3Name.PadRight(POT_NAME_LENGTH).Substring(0, POT_NAME_LENGTH)));
             patchData.Add(patch.Pot1Value);
             // On compatible hardware, Pot2CompValue is written in place of Pot2Value.
             patchData.Add(eTap2HWCompatible ? patch.Pot2CompValue : patch.Pot2Value);
